@@ -56,7 +56,7 @@ namespace MgrSecMsUser.Service.DbAccess
             {
                 dynamic obj = (await c.QueryAsync<dynamic>(sql, new { loginId })).FirstOrDefault();
                 string PassDecrypt = obj != null? entcrypt.encryptto(obj.Password, "1") : "";
-                if (password.Trim().Equals(PassDecrypt.Trim()))
+                if (obj != null && password.Trim().Equals(PassDecrypt.Trim()))
                 {
                     return new { Status = true, Message = $"Wellcome {obj.FullName}" };
                 }
