@@ -15,12 +15,12 @@ namespace MgrSecMsUser.Service.DbAccess
     public class MsSqlDbAccess : IMsSqlDbAccess
     {
         protected string _connectionString;
-        private am_futility entcrypt;
+        private am_futility decryptor;
 
         public MsSqlDbAccess(string connStr)
         {
             _connectionString = connStr;
-            entcrypt = new am_futility();
+            decryptor = new am_futility();
         }
 
         protected async Task<T> WithConnection<T>(Func<IDbConnection, Task<T>> getData)
@@ -55,7 +55,7 @@ namespace MgrSecMsUser.Service.DbAccess
             return await WithConnection(async c =>
             {
                 dynamic obj = (await c.QueryAsync<dynamic>(sql, new { loginId })).FirstOrDefault();
-                string PassDecrypt = obj != null? entcrypt.encryptto(obj.Password, "1") : "";
+                string PassDecrypt = obj != null? decryptor.encryptto(obj.Password, "1") : "";
                 if (obj != null && password.Trim().Equals(PassDecrypt.Trim()))
                 {
                     return new { Status = true, Message = $"Wellcome {obj.FullName}" };
